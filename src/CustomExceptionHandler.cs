@@ -13,7 +13,7 @@ public class CustomExceptionHandler : IExceptionHandler {
         CancellationToken cancellationToken
     ) {
         httpContext.Response.WriteAsJsonAsync(
-            new CustomErrorData(exception)
+            new ErrorData(exception)
         );
         // Returning true marks the exception as handled, so later exception handlers are skipped.
         return ValueTask.FromResult(true);
