@@ -7,15 +7,16 @@ namespace ErrorHandler.AspNet;
 /// Registered handler that reports every exception as JSON error data.
 /// </summary>
 public class CustomExceptionHandler : IExceptionHandler {
-    public ValueTask<bool> TryHandleAsync(
+    public async ValueTask<bool> TryHandleAsync(
         HttpContext httpContext,
         Exception exception,
         CancellationToken cancellationToken
     ) {
-        httpContext.Response.WriteAsJsonAsync(
-            new ErrorData(exception)
+        await httpContext.Response.WriteAsJsonAsync(
+            new ErrorData(exception),
+            cancellationToken
         );
         // Returning true marks the exception as handled, so later exception handlers are skipped.
-        return ValueTask.FromResult(true);
+        return true;
     }
 }

@@ -5,18 +5,21 @@ namespace ErrorHandler.AspNet.Extents;
 
 public static class ApplicationBuilderExtents
 {
+    private const string StatusCodePagesKey = "ErrorHandler.StatusCodePages";
+
     private static DefaultErrorDataFactory? _defaultErrorDataFactory;
 
     public static IApplicationBuilder UseErrorHandlerStatusCodePages(this IApplicationBuilder app)
     {
-        // The factory is static, so only the first call on any builder in the process installs the
-        // status code pages.
-        if (_defaultErrorDataFactory is not null)
+        // The factory is static and shared by every builder in the process; each builder installs
+        // the status code pages once.
+        if (app.Properties.ContainsKey(StatusCodePagesKey))
         {
             return app;
         }
 
-        _defaultErrorDataFactory = new DefaultErrorDataFactory();
+        app.Properties[StatusCodePagesKey] = true;
+        _defaultErrorDataFactory ??= new DefaultErrorDataFactory();
         app.UseStatusCodePages(async statusCodeContext =>
         {
             var httpContext = statusCodeContext.HttpContext;

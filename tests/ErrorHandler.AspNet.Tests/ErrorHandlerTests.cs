@@ -46,6 +46,9 @@ public class ErrorHandlerTests
         await AssertAnswers(StatusCodePagesClient, "/unknown", HttpStatusCode.NotFound, "Status Code Page: 404", false);
         await AssertAnswers(StatusCodePagesClient, "/401", HttpStatusCode.Unauthorized, "Status Code Page: 401", true);
         await AssertAnswers(StatusCodePagesClient, "/403", HttpStatusCode.Forbidden, "Status Code Page: 403", true);
+        // A second host in the same process gets the status code pages too.
+        HttpClient secondClient = Start(_ => { }, app => app.UseErrorHandlerStatusCodePages());
+        await AssertAnswers(secondClient, "/unknown", HttpStatusCode.NotFound, "Status Code Page: 404", false);
     }
 
     [Fact]
