@@ -12,7 +12,7 @@ namespace ErrorHandler.AspNet.Tests;
 
 public class ErrorHandlerTests
 {
-    // The status-code-page factory is static, so one host serves every status-code-page test.
+    // The registered factories are static and shared by every host, so one host registers them.
     // The default factory is registered before the test factory: were it not ignored, it would
     // answer first and hide the test factory's 418.
     private static readonly HttpClient StatusCodePagesClient = Start(_ => { }, app =>
