@@ -36,12 +36,10 @@ public class DefaultErrorDataFactory : ICustomErrorDataFactory
             Message = $"Status Code Page: {httpContext!.Response.StatusCode}",
         };
 
-        int statusCode = httpContext.Response.StatusCode;
         // Only 401 and 403 set Gere; every other status gets the plain message.
-        if (statusCode is 401 or 403)
+        if (httpContext.Response.StatusCode is StatusCodes.Status401Unauthorized or StatusCodes.Status403Forbidden)
         {
             data.Gere = true;
-            return data;
         }
 
         return data;
